@@ -281,6 +281,7 @@ public class UIMainGearPanel : UIBasePanel
 				_gearHolderList[i].promoteBtnHolder.SetActive( false );
 				_gearHolderList[i].composeBtnHolder.SetActive( false );
 				_gearHolderList[i].complteBtnHolder.SetActive( false );
+				_gearHolderList[i].gear							= null;
 			}
 			else
 			{
@@ -320,9 +321,7 @@ public class UIMainGearPanel : UIBasePanel
 					_gearHolderList[i].composeBtnHolder.SetActive( false );
 					_gearHolderList[i].complteBtnHolder.SetActive( true );
 				}
-				// gear is only written when the slot is filled, so an empty slot keeps whatever
-				// gear it held before. OnHoldGearIcon can then still show a tooltip for that older
-				// gear.
+				// An empty slot clears gear above, so OnHoldGearIcon shows no tooltip for it.
 				_gearHolderList[i].gear							= gear;
 			}
 		}

@@ -310,9 +310,8 @@ public class UIMainHomePanel : UIBasePanel
 	        return;
 	    }
 	
-	    // Color takes components from 0 to 1, so these values far above 1 are passed to the sprite
-	    // tint as they are.
-	    _ADMenuIcon.color = new Color(20f, 220f, 120f);
+	    // Color takes components from 0 to 1, so the byte values are divided by 255.
+	    _ADMenuIcon.color = new Color(20f/255f, 220f/255f, 120f/255f);
 	
 	    int leftTime = SBehaviourSingleton<ADManager>.Inst.GetPlayReawrdVideoLeftTime();
 	    if (leftTime<=0)
