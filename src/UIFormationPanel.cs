@@ -462,8 +462,8 @@ public class UIFormationPanel : UIBasePanel
 		{
 			if(_formationUnitHolderList[i].holder == dragInfo.uiAction.gameObject)
 			{
-				_dragUnitFormationIndex = i;
 				unit = _formationUnitHolderList [i].unit;
+				_dragUnitFormationIndex = unit == null ? -1 : i;
 				break;
 			}
 		}

@@ -107,7 +107,7 @@ public class UIBasePanel : MonoBehaviour
 	{
 	}
 	//---------------------------
-	// false: the Back key closes the panel
+	// false: the Back key closes the panel if UIManager opened it
 	public virtual bool ProcessEscapeEvent()
 	{
 		return false;
@@ -171,7 +171,8 @@ public class UIManager : SBehaviourSingleton<UIManager>
 		return panel;
 	}
 	//---------------------------
-	// The Back key goes to the last opened panel still shown, else to the main screen's panel.
+	// The Back key goes to the last opened panel still shown, else to the main screen's panel,
+	// which only UIMainPanel switches: Back never closes it.
 	private void Update()
 	{
 		if( false == Input.GetKeyDown( KeyCode.Escape ) )
@@ -179,8 +180,9 @@ public class UIManager : SBehaviourSingleton<UIManager>
 			return;
 		}
 		_openPanelList.RemoveAll( ( panel ) => false == panel.gameObject.activeSelf );
-		UIBasePanel topPanel = 0 < _openPanelList.Count ? _openPanelList[_openPanelList.Count - 1] : SBehaviourSingleton<GameSceneManager>.Inst._UIMainPanel.GetCurPanel();
-		if( null != topPanel && false == topPanel.ProcessEscapeEvent() )
+		bool isMainPanel = 0 == _openPanelList.Count;
+		UIBasePanel topPanel = false == isMainPanel ? _openPanelList[_openPanelList.Count - 1] : SBehaviourSingleton<GameSceneManager>.Inst._UIMainPanel.GetCurPanel();
+		if( null != topPanel && false == topPanel.ProcessEscapeEvent() && false == isMainPanel )
 		{
 			topPanel.OnClickCloseBtn();
 		}

@@ -93,6 +93,8 @@ public class FormationTests : GameTest
 		Assert.Equal( new[] { 102, 101, 103, 0 }, units );
 		Assert.False( find( slot( 3 ).transform, "SmallHeroCard" ).GetComponent<UISprite>().enabled );
 		Assert.False( formation._DragCursor.activeSelf );
+		_host.Drag( slot( 3 ), GameHost.ScreenPos( slot( 3 ) ), GameHost.ScreenPos( slot( 2 ) ) );
+		Assert.Equal( new[] { 102, 101, 103, 0 }, units );
 
 		_host.Hold( find( card( 3 ), "HeroFrame" ) );
 		Assert.Equal( 104, panel<UIUnitInfoPopUpPanel>()._UnitDataID );
@@ -135,6 +137,8 @@ public class FormationTests : GameTest
 		_host.Key( KeyCode.Escape );
 		_host.Key( KeyCode.Escape );
 		Assert.False( formation.gameObject.activeSelf );
+		Assert.True( _host._HomePanel.gameObject.activeSelf );
+		_host.Key( KeyCode.Escape );
 		Assert.True( _host._HomePanel.gameObject.activeSelf );
 	}
 }
