@@ -495,14 +495,14 @@ public class UIFormationPanel : UIBasePanel
 		Camera cam = UICamera.mainCamera;
 		Ray ray = cam.ScreenPointToRay(dragInfo.dragPos);
 
-		bool move_sucess = false;
+		bool moveSuccess = false;
 		if(Physics.Raycast(ray, out hit, float.PositiveInfinity))
 		{
 			for(int i=0; i<_formationUnitHolderList.Length; ++i)
 			{
 				if(_formationUnitHolderList[i].holder == hit.collider.gameObject)
 				{
-					move_sucess = true;
+					moveSuccess = true;
 					user_formation.RequestRegisterFormationUnit(_dragUnitDataId, i);
 					break;
 				}
@@ -511,7 +511,7 @@ public class UIFormationPanel : UIBasePanel
 
 		// Dropping a formation unit anywhere other than a formation slot registers id 0 in its old
 		// slot, removing it from the formation.
-		if(!move_sucess)
+		if(!moveSuccess)
 		{
 			user_formation.RequestRegisterFormationUnit(0, _dragUnitFormationIndex);
 		}

@@ -26,7 +26,7 @@ public class UIMainGearPanel : UIBasePanel
 	public struct GearHolder
 	{
 		public GameObject 	holder;				// 기어를 장착하기위해 미동작하는 박스 오브젝트
-		public GameObject	gearIconHodler;		// 기어 아이콘 정보를 가지고 있는 박스 오브젝트
+		public GameObject	gearIconHolder;		// 기어 아이콘 정보를 가지고 있는 박스 오브젝트
 		public GameObject	uiActionObj;		// 기어를 터치하기 위한 버튼 오브젝트
 		public UISprite		gearIcon;			// 기어 아이콘
 		public UISprite		rankIcon;			// 기어 등급 아이콘
@@ -36,7 +36,7 @@ public class UIMainGearPanel : UIBasePanel
 		public GameObject	enchantBtnHolder;		// 강화 버튼
 		public GameObject	promoteBtnHolder;		// 진급 버튼
 		public GameObject	composeBtnHolder;		// 합성 버튼
-		public GameObject	complteBtnHolder;		// 완료
+		public GameObject	completeBtnHolder;		// 완료
 
 		public Transform	promotionEffect;
 
@@ -63,7 +63,7 @@ public class UIMainGearPanel : UIBasePanel
 	/// </summary>
 	private UnitHolder[] _unitHolderList = new UnitHolder[5];
 
-	private int			_selectecdUnitDataId;
+	private int			_selectedUnitDataId;
 	private GameObject	_selectedUnitPrefab;
 	/// <summary>
 	/// Offset of the first visible picker slot into the user's unit list, so slot i shows
@@ -112,7 +112,7 @@ public class UIMainGearPanel : UIBasePanel
 		}
 
 		_moveUnitIndex				= 0;
-		_selectecdUnitDataId		= unitList[0].GetDataID();
+		_selectedUnitDataId		= unitList[0].GetDataID();
 
 		_UIGearSelectPopUp.Hide();
 		_UIGearEnchantPopUp.Hide();
@@ -134,13 +134,13 @@ public class UIMainGearPanel : UIBasePanel
 		_moveUnitIndex				= 0;
 
 		// args[0] must be a boxed int unit data id; any other type throws on the cast.
-		_selectecdUnitDataId		= (int)args[0];
+		_selectedUnitDataId		= (int)args[0];
 		int selectedUnitIndex		= -1;
 		User user 					= World.Inst.GetUser();
 		List<Unit> unitList			= user.GetUnitList();
 		for( int i=0; i<unitList.Count; ++i )
 		{
-			if( _selectecdUnitDataId == unitList[i].GetDataID() )
+			if( _selectedUnitDataId == unitList[i].GetDataID() )
 			{
 				selectedUnitIndex = i;
 				break;
@@ -183,8 +183,8 @@ public class UIMainGearPanel : UIBasePanel
 		_gearHolderList[index].uiActionObj	= holderTrans.FindChild("BlankCard").gameObject;
 		_gearHolderList[index].promotionEffect = holderTrans.FindChild( "EffectNode" );
 
-		_gearHolderList[index].gearIconHodler = holderTrans.FindChild("GearCard").gameObject;
-		Transform cardTrans 				= _gearHolderList[index].gearIconHodler.transform;
+		_gearHolderList[index].gearIconHolder = holderTrans.FindChild("GearCard").gameObject;
+		Transform cardTrans 				= _gearHolderList[index].gearIconHolder.transform;
 		// The icon sprite is a child also named "GearCard" inside the "GearCard" box, so it is
 		// looked up on cardTrans rather than on holderTrans.
 		_gearHolderList[index].gearIcon 	= cardTrans.FindChild( "GearCard" ).gameObject.GetComponent<UISprite>();
@@ -196,7 +196,7 @@ public class UIMainGearPanel : UIBasePanel
 		_gearHolderList[index].enchantBtnHolder			= btnTrans.FindChild( "Btn_Upgrade" ).gameObject;
 		_gearHolderList[index].promoteBtnHolder  		= btnTrans.FindChild( "Btn_Promote" ).gameObject;
 		_gearHolderList[index].composeBtnHolder  		= btnTrans.FindChild( "Btn_Compose" ).gameObject;
-		_gearHolderList[index].complteBtnHolder  		= btnTrans.FindChild( "Btn_Complete" ).gameObject;
+		_gearHolderList[index].completeBtnHolder  		= btnTrans.FindChild( "Btn_Complete" ).gameObject;
 
 		_gearHolderList[index].gear = null;
 	}
@@ -263,30 +263,30 @@ public class UIMainGearPanel : UIBasePanel
 	private void updateGearHolder()
 	{
 		User user = World.Inst.GetUser();
-		Unit unit = user.GetUnit( _selectecdUnitDataId );
+		Unit unit = user.GetUnit( _selectedUnitDataId );
 
 		// Any promotion effect still playing is returned to the pool before the slots are rebuilt,
 		// so it never lingers on a slot that now holds a different gear.
 		hidePromoteEffect();
 		for( int i=0; i<_gearHolderList.Length; ++i )
 		{
-			// unit must not be null here; _selectecdUnitDataId is expected to always name an owned
+			// unit must not be null here; _selectedUnitDataId is expected to always name an owned
 			// unit.
 			Gear gear = unit.GetEquipGear( getGearTypeByIndex( i ) );
 			if( null == gear )
 			{
-				_gearHolderList[i].gearIconHodler.SetActive( false );
+				_gearHolderList[i].gearIconHolder.SetActive( false );
 
 				_gearHolderList[i].enchantBtnHolder.SetActive( false );
 				_gearHolderList[i].promoteBtnHolder.SetActive( false );
 				_gearHolderList[i].composeBtnHolder.SetActive( false );
-				_gearHolderList[i].complteBtnHolder.SetActive( false );
+				_gearHolderList[i].completeBtnHolder.SetActive( false );
 				_gearHolderList[i].gear							= null;
 			}
 			else
 			{
 				DTGear dtGear									= gear.GetDTGear();
-				_gearHolderList[i].gearIconHodler.SetActive( true );
+				_gearHolderList[i].gearIconHolder.SetActive( true );
 				_gearHolderList[i].gearIcon.spriteName 			= dtGear.Icon;
 				_gearHolderList[i].rankIcon.spriteName 			= ContentsHelper.GetGearRankIcon( dtGear.Rank );
 				_gearHolderList[i].enchantCountLabel.text 		= string.Format( "+{0}", gear.GetEnchantCount() );
@@ -298,28 +298,28 @@ public class UIMainGearPanel : UIBasePanel
 					_gearHolderList[i].enchantBtnHolder.SetActive( true );
 					_gearHolderList[i].promoteBtnHolder.SetActive( false );
 					_gearHolderList[i].composeBtnHolder.SetActive( false );
-					_gearHolderList[i].complteBtnHolder.SetActive( false );
+					_gearHolderList[i].completeBtnHolder.SetActive( false );
 				}
 				else if( true == gear.CanPromotion() )
 				{
 					_gearHolderList[i].enchantBtnHolder.SetActive( false );
 					_gearHolderList[i].promoteBtnHolder.SetActive( true );
 					_gearHolderList[i].composeBtnHolder.SetActive( false );
-					_gearHolderList[i].complteBtnHolder.SetActive( false );
+					_gearHolderList[i].completeBtnHolder.SetActive( false );
 				}
 				else if( true == gear.CanCompose() )
 				{
 					_gearHolderList[i].enchantBtnHolder.SetActive( false );
 					_gearHolderList[i].promoteBtnHolder.SetActive( false );
 					_gearHolderList[i].composeBtnHolder.SetActive( true );
-					_gearHolderList[i].complteBtnHolder.SetActive( false );
+					_gearHolderList[i].completeBtnHolder.SetActive( false );
 				}
 				else
 				{
 					_gearHolderList[i].enchantBtnHolder.SetActive( false );
 					_gearHolderList[i].promoteBtnHolder.SetActive( false );
 					_gearHolderList[i].composeBtnHolder.SetActive( false );
-					_gearHolderList[i].complteBtnHolder.SetActive( true );
+					_gearHolderList[i].completeBtnHolder.SetActive( true );
 				}
 				// An empty slot clears gear above, so OnHoldGearIcon shows no tooltip for it.
 				_gearHolderList[i].gear							= gear;
@@ -355,7 +355,7 @@ public class UIMainGearPanel : UIBasePanel
 
 				// The selected unit is drawn in white and every other unit in gray, marking the
 				// current choice.
-				if( unitList[unitListIndex].GetDataID() == _selectecdUnitDataId )
+				if( unitList[unitListIndex].GetDataID() == _selectedUnitDataId )
 				{
 					_unitHolderList[i].unitIcon.color			= Color.white;
 					_unitHolderList[i].unitLevel.color			= Color.white;
@@ -388,7 +388,7 @@ public class UIMainGearPanel : UIBasePanel
 		}
 
 		User user 			= World.Inst.GetUser();
-		Unit unit			= user.GetUnit( _selectecdUnitDataId );
+		Unit unit			= user.GetUnit( _selectedUnitDataId );
 		GameObject prefab	= Resources.Load<GameObject>( "character/" + unit.GetDTUnit().Prefab );
 		_selectedUnitPrefab	= GameObjectHelper.AddChild( _SelectedUnitPrefabNode, prefab );
 
@@ -467,12 +467,12 @@ public class UIMainGearPanel : UIBasePanel
 		// Hidden slots have a null unit, so this relies on inactive holders never sending click
 		// events.
 		int selectUnitDataId = _unitHolderList[index].unit.GetDataID();
-		if( _selectecdUnitDataId == selectUnitDataId )
+		if( _selectedUnitDataId == selectUnitDataId )
 		{
 			return;
 		}
 
-		_selectecdUnitDataId	= selectUnitDataId;
+		_selectedUnitDataId	= selectUnitDataId;
 		updateGearHolder();
 		updateUnitHolder();
 		updateSelectedUnitPrefab();
@@ -564,7 +564,7 @@ public class UIMainGearPanel : UIBasePanel
 		}
 
 		User user 		= World.Inst.GetUser();
-		Unit unit 		= user.GetUnit( _selectecdUnitDataId );
+		Unit unit 		= user.GetUnit( _selectedUnitDataId );
 		// The gear is looked up again from the unit instead of using the cached holder gear, so
 		// the popup always gets the gear that is currently equipped.
 		Gear gear 		= unit.GetEquipGear( getGearTypeByIndex( index ) );
@@ -591,7 +591,7 @@ public class UIMainGearPanel : UIBasePanel
 		}
 
 		User user 		= World.Inst.GetUser();
-		Unit unit 		= user.GetUnit( _selectecdUnitDataId );
+		Unit unit 		= user.GetUnit( _selectedUnitDataId );
 		Gear gear 		= unit.GetEquipGear( getGearTypeByIndex( index ) );
 
 		_UIGearPromotionPopUp.Show( gear );
@@ -616,7 +616,7 @@ public class UIMainGearPanel : UIBasePanel
 		}
 
 		User user 		= World.Inst.GetUser();
-		Unit unit 		= user.GetUnit( _selectecdUnitDataId );
+		Unit unit 		= user.GetUnit( _selectedUnitDataId );
 		Gear gear 		= unit.GetEquipGear( getGearTypeByIndex( index ) );
 
 		_UIGearComposePopUp.Show( gear );
@@ -658,7 +658,7 @@ public class UIMainGearPanel : UIBasePanel
 	//----------------------------------
 	public int GetSelectedUnitDataID()
 	{
-		return _selectecdUnitDataId;
+		return _selectedUnitDataId;
 	}
 
 	//----------------------------------

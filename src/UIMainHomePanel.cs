@@ -105,8 +105,8 @@ public class UIMainHomePanel : UIBasePanel
 				continue;
 			}
 			
-			GameObject retnObject	= Resources.Load<GameObject>( "character/" + unit.GetDTUnit().Prefab );
-			_unitPrefabInfoList[i].unitPrefab = GameObjectHelper.AddChild( _unitNodeList[i], retnObject );
+			GameObject prefab	= Resources.Load<GameObject>( "character/" + unit.GetDTUnit().Prefab );
+			_unitPrefabInfoList[i].unitPrefab = GameObjectHelper.AddChild( _unitNodeList[i], prefab );
 
 			Renderer[]  renderers = _unitPrefabInfoList[i].unitPrefab.GetComponentsInChildren<Renderer>();
 			int renderValue	= 10;

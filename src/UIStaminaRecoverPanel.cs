@@ -8,7 +8,7 @@ public class UIStaminaRecoverPanel : UIBasePanel
 	public UILabel _StaminaGoldCost;
 
 	private int potionID;
-	private int postionGoodsID;
+	private int potionGoodsID;
 	private int goldCost;
 
 	public override void Open()
@@ -37,8 +37,8 @@ public class UIStaminaRecoverPanel : UIBasePanel
 	private bool CheckPotion()
 	{
 		User user = World.Inst.GetUser ();
-		Item curPostion = user.GetItem (potionID);
-		if(curPostion == null || curPostion.GetCount() <= 0)
+		Item curPotion = user.GetItem (potionID);
+		if(curPotion == null || curPotion.GetCount() <= 0)
 		{
 			_NotEnoughPotionObj.SetActive (true);
 			return false;
@@ -67,7 +67,7 @@ public class UIStaminaRecoverPanel : UIBasePanel
 				if(dtItem != null && dtItem.ItemType == eItemType.StaminaPotion)
 				{
 					goldCost = pair.Value.CostGold;
-					postionGoodsID = pair.Value.ID;
+					potionGoodsID = pair.Value.ID;
 				}
 			}
 		}
@@ -104,7 +104,7 @@ public class UIStaminaRecoverPanel : UIBasePanel
 
 		User user = World.Inst.GetUser ();
 		// The bought potion is used at once, so buying with gold restores stamina in one tap.
-		user.RequestBuyGoods (postionGoodsID, 1);
+		user.RequestBuyGoods (potionGoodsID, 1);
 		user.RequestUseItem (potionID);
 		SBehaviourSingleton<GameSceneManager>.Inst._UIMainPanel.UpdateUserInfo ();
 
