@@ -16,7 +16,7 @@ public class ADManager : SBehaviourSingleton<ADManager>
 	}
 	//---------------------------
 	// whole seconds of cooldown left
-	public int GetPlayReawrdVideoLeftTime()
+	public int GetPlayRewardVideoLeftTime()
 	{
 		return Math.Max( 0, (int)Math.Ceiling( _nextPlayTime - Time.unscaledTime ) );
 	}

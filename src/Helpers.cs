@@ -137,7 +137,7 @@ public class SoundManager : SBehaviourSingleton<SoundManager>
 public class GameManager : SBehaviourSingleton<GameManager>
 {
 	//---------------------------
-	public Texture LoadUnitCardTexure( string image )
+	public Texture LoadUnitCardTexture( string image )
 	{
 		return Resources.Load<Texture>( "texture/card/" + image );
 	}

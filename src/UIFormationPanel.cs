@@ -206,7 +206,7 @@ public class UIFormationPanel : UIBasePanel
 			Unit curUnit = curUnitList [unitIndex];
 			DTUnit dtCurUnit = DataManager.GetDTUnit (curUnit.GetDataID ());
 			_unitCardHolderList[i].holder.SetActive (true);
-			_unitCardHolderList[i].unitCardImg.mainTexture = SBehaviourSingleton<GameManager>.Inst.LoadUnitCardTexure (dtCurUnit.Image);
+			_unitCardHolderList[i].unitCardImg.mainTexture = SBehaviourSingleton<GameManager>.Inst.LoadUnitCardTexture (dtCurUnit.Image);
 			_unitCardHolderList[i].unitLevelLabel.text = string.Format("LV.{0}", curUnit.GetLevel());
 			_unitCardHolderList[i].unitNameLabel.text = dtCurUnit.UnitName;
 			_unitCardHolderList [i].unit = curUnit;
@@ -627,7 +627,7 @@ public class UIFormationPanel : UIBasePanel
 
 		// Gold is checked before the level cap, so a player short on both sees the missing-gold
 		// message.
-		if (user_formation.GetLimitFomationLevel () <= user_formation.GetFrontLevel ()) {
+		if (user_formation.GetLimitFormationLevel () <= user_formation.GetFrontLevel ()) {
 			SBehaviourSingleton<UIManager>.Inst.OpenUIConfirm (eConfirmType.Confirm, "txt_lackAccountLevel");
 			return;
 		}
@@ -646,7 +646,7 @@ public class UIFormationPanel : UIBasePanel
 			return;
 		}
 
-		if(user_formation.GetLimitFomationLevel() <= user_formation.GetBackLevel())
+		if(user_formation.GetLimitFormationLevel() <= user_formation.GetBackLevel())
 		{
 			SBehaviourSingleton<UIManager>.Inst.OpenUIConfirm (eConfirmType.Confirm, "txt_lackAccountLevel");
 			return;

@@ -313,7 +313,7 @@ public class UIMainHomePanel : UIBasePanel
 	    // Color takes components from 0 to 1, so the byte values are divided by 255.
 	    _ADMenuIcon.color = new Color(20f/255f, 220f/255f, 120f/255f);
 	
-	    int leftTime = SBehaviourSingleton<ADManager>.Inst.GetPlayReawrdVideoLeftTime();
+	    int leftTime = SBehaviourSingleton<ADManager>.Inst.GetPlayRewardVideoLeftTime();
 	    if (leftTime<=0)
 	    {
 	        _ADLeftTimeLabel.text = string.Format("{0:D2}:{1:D2}", 0, 0);
@@ -342,7 +342,7 @@ public class UIMainHomePanel : UIBasePanel
 	    }
 	    // The popup opens only once the cooldown has run out and a reward row exists for the next
 	    // step, RewardStepValue+1.
-	    if (0< SBehaviourSingleton<ADManager>.Inst.GetPlayReawrdVideoLeftTime())
+	    if (0< SBehaviourSingleton<ADManager>.Inst.GetPlayRewardVideoLeftTime())
 	    {
 	        return;
 	    }

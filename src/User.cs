@@ -348,7 +348,7 @@ public class Formation
 	}
 	//---------------------------
 	// The front and back levels can't pass the account level.
-	public int GetLimitFomationLevel()
+	public int GetLimitFormationLevel()
 	{
 		return World.Inst.GetUser().AccountLevel;
 	}
