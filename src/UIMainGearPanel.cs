@@ -53,15 +53,13 @@ public class UIMainGearPanel : UIBasePanel
 
 	/// <summary>
 	/// Indexed by slot order 0..3, the same order used by bindGearHolder in Awake and by
-	/// getGearTypeByIndex; the length must stay equal to MAX_GEAR_COUNT because the button handlers
-	/// loop to that constant.
+	/// getGearTypeByIndex.
 	/// </summary>
-	private GearHolder[] _gearHolderList = new GearHolder[4];
+	private GearHolder[] _gearHolderList = new GearHolder[MAX_GEAR_COUNT];
 	/// <summary>
-	/// One entry per visible picker slot; the length must equal MAX_UNIT_COUNT because the picker
-	/// loops index by that constant.
+	/// One entry per visible picker slot.
 	/// </summary>
-	private UnitHolder[] _unitHolderList = new UnitHolder[5];
+	private UnitHolder[] _unitHolderList = new UnitHolder[MAX_UNIT_COUNT];
 
 	private int			_selectedUnitDataId;
 	private GameObject	_selectedUnitPrefab;

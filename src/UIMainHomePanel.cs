@@ -13,13 +13,13 @@ public class UIMainHomePanel : UIBasePanel
 		public DTUnit				dtUnit;
 	}
 
-	public Transform[]				_unitNodeList 			= new Transform[4];
+	public Transform[]				_unitNodeList 			= new Transform[Formation.SLOT_COUNT];
 
 	public GameObject 				_NewUnitIconNode;
 	public GameObject 				_HasNewAchievementNode;
 	public GameObject 				_HasNewCardBookNode;
 	public GameObject				_TipNode;
-	public UnitPrefabInfo[]			_unitPrefabInfoList 	= new UnitPrefabInfo[4];
+	public UnitPrefabInfo[]			_unitPrefabInfoList 	= new UnitPrefabInfo[Formation.SLOT_COUNT];
 	public UILabel					_TipTextLabel;
 
 	public GameObject				_GoolePlayIcon;
