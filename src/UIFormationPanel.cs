@@ -242,7 +242,6 @@ public class UIFormationPanel : UIBasePanel
 		// update unit status
 		Stat status = new Stat ();
 		status.InitializeUnitStat (_unitCardHolderList [2].unit);
-		DTUnit dtCenterUnit = DataManager.GetDTUnit (_unitCardHolderList [2].unit.GetDataID ());
 		_SelectedCardPower.text = _unitCardHolderList [2].unit.GetUnitPower().ToString();
 		_SelectedCardHP.text = status.HPMAX.ToString();
 		_SelectedCardATT.text = status.ATT.ToString();
@@ -354,7 +353,7 @@ public class UIFormationPanel : UIBasePanel
 			// toward the formation.
 			if(Math.Abs(dragVec.y) < Math.Abs(dragVec.x))
 				_dragType = eDragType.Card_Move;
-			else if(dragVec.y < 0.0f && dragInfo.uiAction.gameObject != _CardNode.gameObject)
+			else if(dragVec.y < 0.0f && dragInfo.uiAction.gameObject != _CardNode)
 			{
 				// find unit
 				Unit unit = null;

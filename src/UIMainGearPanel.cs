@@ -190,7 +190,7 @@ public class UIMainGearPanel : UIBasePanel
 		_gearHolderList[index].enchantCountLabel = cardTrans.FindChild( "upgradecount" ).gameObject.GetComponent<UILabel>();
 
 
-		Transform btnTrans					= holderTrans.FindChild( "Btn" ).transform;
+		Transform btnTrans					= holderTrans.FindChild( "Btn" );
 		_gearHolderList[index].enchantBtnHolder			= btnTrans.FindChild( "Btn_Upgrade" ).gameObject;
 		_gearHolderList[index].promoteBtnHolder  		= btnTrans.FindChild( "Btn_Promote" ).gameObject;
 		_gearHolderList[index].composeBtnHolder  		= btnTrans.FindChild( "Btn_Compose" ).gameObject;
@@ -550,7 +550,7 @@ public class UIMainGearPanel : UIBasePanel
 		int index = -1;
 		for( int i=0; i<MAX_GEAR_COUNT; ++i )
 		{
-			if( _gearHolderList[i].enchantBtnHolder.gameObject == uiAction.gameObject )
+			if( _gearHolderList[i].enchantBtnHolder == uiAction.gameObject )
 			{
 				index = i;
 				break;
@@ -577,7 +577,7 @@ public class UIMainGearPanel : UIBasePanel
 		int index = -1;
 		for( int i=0; i<MAX_GEAR_COUNT; ++i )
 		{
-			if( _gearHolderList[i].promoteBtnHolder.gameObject == uiAction.gameObject )
+			if( _gearHolderList[i].promoteBtnHolder == uiAction.gameObject )
 			{
 				index = i;
 				break;
@@ -602,7 +602,7 @@ public class UIMainGearPanel : UIBasePanel
 		int index = -1;
 		for( int i=0; i<MAX_GEAR_COUNT; ++i )
 		{
-			if( _gearHolderList[i].composeBtnHolder.gameObject == uiAction.gameObject )
+			if( _gearHolderList[i].composeBtnHolder == uiAction.gameObject )
 			{
 				index = i;
 				break;

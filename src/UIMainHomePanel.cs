@@ -45,7 +45,7 @@ public class UIMainHomePanel : UIBasePanel
 	{
 		// This registers a new delegate instance. Close removes an equal delegate, which works
 		// because delegate equality compares the target and the method.
-		SSingleton<EventManager>.Inst.AddUIEventHandler( new Action<UIEvent>( ProcessUIEventHandler ) );
+		SSingleton<EventManager>.Inst.AddUIEventHandler( ProcessUIEventHandler );
 
 		// 강제로 정보 요청
 		World.Inst.GetUser().CheckAndReqLeaderBoardPower();
@@ -150,7 +150,7 @@ public class UIMainHomePanel : UIBasePanel
 	//---------------------------
 	public override void Close() 
 	{
-		SSingleton<EventManager>.Inst.RemoveUIEventHandler( new Action<UIEvent>( ProcessUIEventHandler ) );
+		SSingleton<EventManager>.Inst.RemoveUIEventHandler( ProcessUIEventHandler );
 	}
 
 	// for CallBack interface
@@ -284,10 +284,9 @@ public class UIMainHomePanel : UIBasePanel
 	
 	
 		Dictionary<int, DTTip>	list		= DataManager.GetDTTipList();
-		int all = list.Count;
     	// Random.Range with ints excludes the upper bound, so this picks a position from 1 to
     	// Count. With an empty table nothing matches and the old text stays.
-    	int random = UnityEngine.Random.Range(1, all + 1);
+    	int random = UnityEngine.Random.Range(1, list.Count + 1);
     	int i=0;
     	foreach( KeyValuePair<int, DTTip> pair in list )
     	{
